@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using fastJSON;
 
-using WSA.util;
 using System;
 using System.Reflection;
 

@@ -4,12 +4,7 @@ using System.Collections.Generic;
 using NativeComm.components;
 using NativeComm.core;
 
-using WSA.util;
-using WSA.platform;
-using WSA.components;
 
-using ThirdPartyStub;
-using WSAStub;
 using NativeComm.util;
 
 namespace NativeComm

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using fastJSON;
 using UnityEngine;
-using WSA.util;
 
 namespace NativeComm
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using WSA.util;
 
 namespace NativeComm.components
 {

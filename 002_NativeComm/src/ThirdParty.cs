@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+
+namespace NativeComm
+{
+	/// <summary>
+	/// This build holds no native side for the third-party store builds, so commands sent there are dropped and get no
+	/// reply.
+	/// </summary>
+	internal class ThirdParty : NComm
+	{
+		protected override void initListener()
+		{
+			initNativeCoreBehaviourListener();
+		}
+
+		public override void send(int component, int command, int reqId, int arg1, int arg2, Dictionary<string, object> data)
+		{
+		}
+	}
+}
