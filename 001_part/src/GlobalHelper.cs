@@ -268,6 +268,7 @@ public class GlobalHelper : MonoBehaviour {
 
     musicController.FadeIn();
     ResetScore();
+    CheckFriendsBestScore();
 
     getCore().onGameStart();
     gameState = GameStates.Active;

@@ -59,7 +59,7 @@ public class SnakeController : MonoBehaviour {
 	
     private void ActionController() {
 		// game is not active, play or manual pause
-		if (globalHelper.gameState != GlobalHelper.GameStates.Active && globalHelper.gameState != GlobalHelper.GameStates.Play){
+		if (globalHelper.gameState != GlobalHelper.GameStates.Active && globalHelper.gameState != GlobalHelper.GameStates.Idle){
 			return;
 		}
 
@@ -67,7 +67,7 @@ public class SnakeController : MonoBehaviour {
 		if (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began || Input.GetMouseButtonDown(0)) {
 			
 			// play mode
-			if (globalHelper.gameState == GlobalHelper.GameStates.Play) {
+			if (globalHelper.gameState == GlobalHelper.GameStates.Idle) {
 				// The first tap only starts the run and always heads right; it does not flip
 				// direction.
 				globalHelper.gameState = GlobalHelper.GameStates.Active;
@@ -124,8 +124,8 @@ public class SnakeController : MonoBehaviour {
 		}
 		
         // free push
-		if (globalHelper.gameState == GlobalHelper.GameStates.Play) {
-			// While in Play the head swings back and forth past x=±0.1 on its own, flipping
+		if (globalHelper.gameState == GlobalHelper.GameStates.Idle) {
+			// While Idle the head swings back and forth past x=±0.1 on its own, flipping
 			// whenever it is at least freeRunSpeed fast.
 			if ((dirVal > 0 && snakeHead.position.x >= 0.1f) || (dirVal < 0 && snakeHead.position.x <= -0.1f)) {
 				if (Mathf.Abs(xMoveSpeed) >= freeRunSpeed) {

@@ -91,7 +91,7 @@ public class SnakeController_new : MonoBehaviour {
 	        }
 
 	        // free push
-			if (GlobalHelper.SharedInstance().gameState == GlobalHelper.GameStates.Play) {
+			if (GlobalHelper.SharedInstance().gameState == GlobalHelper.GameStates.Idle) {
 				if ((dirVal > 0 && snakeHead.position.x >= 0.1f) || (dirVal < 0 && snakeHead.position.x <= -0.1f)) {
 					if (Mathf.Abs(xMoveSpeed) >= freeRunSpeed) {
 						xMoveSpeed = freeRunSpeed * dirVal;

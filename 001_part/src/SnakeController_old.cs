@@ -70,7 +70,7 @@ public class SnakeController_old : MonoBehaviour {
 
 	private void actionController() {
 		// game is not active, play or manual pause
-		if (globalHelper.gameState != GlobalHelper.GameStates.Active && globalHelper.gameState != GlobalHelper.GameStates.Play){
+		if (globalHelper.gameState != GlobalHelper.GameStates.Active && globalHelper.gameState != GlobalHelper.GameStates.Idle){
 			return;
 		}
 
@@ -78,7 +78,7 @@ public class SnakeController_old : MonoBehaviour {
 		if (Input.touchCount > 0 && Input.GetTouch(0).phase == TouchPhase.Began || Input.GetMouseButtonDown(0)) {
 			
 			// play mode
-			if (globalHelper.gameState == GlobalHelper.GameStates.Play) {
+			if (globalHelper.gameState == GlobalHelper.GameStates.Idle) {
 				globalHelper.gameState = GlobalHelper.GameStates.Active;
 				dirVal = 1;
 			}else{
@@ -118,7 +118,7 @@ public class SnakeController_old : MonoBehaviour {
         }
 
         // free push
-		if (globalHelper.gameState == GlobalHelper.GameStates.Play) {
+		if (globalHelper.gameState == GlobalHelper.GameStates.Idle) {
 			// The free swing threshold here is ±0.5, wider than in the other controllers.
 			if ((dirVal > 0 && snakeHead.position.x >= 0.5f) || (dirVal < 0 && snakeHead.position.x <= -0.5f)) {
 				if (Mathf.Abs(xMoveSpeed) >= freeRunSpeed) {

@@ -72,8 +72,8 @@ public class SneikController : MonoBehaviour {
 		Vector3 currentSpeed = speed;
 
 		// not active, play mode
-		if (globalHelper.gameState == GlobalHelper.GameStates.Play) {
-			// In Play the snake climbs straight and side input is ignored.
+		if (globalHelper.gameState == GlobalHelper.GameStates.Idle) {
+			// While Idle the snake climbs straight and side input is ignored.
 			currentSpeed.x = 0;
 		}
 		

@@ -99,7 +99,7 @@ public class UIController : MonoBehaviour {
             }
         };
         
-        core.setActivityCB(activityCallback);
+        core.setActivityCallback(activityCallback);
 
         // Purchase listener
         var ui = UIController.SharedInstance ();
@@ -112,7 +112,7 @@ public class UIController : MonoBehaviour {
                 var controller = homeScreen.GetComponent<HomeHelper> ();
                 controller.UpdateButtonStates (false);
             } else {
-                core.showAlert("Error", "Could not complete purchase. Please try again later.", "OK");
+                core.showAlert("Error", "Could not complete purchase. Please try again later.", "OK", null, delegate (bool ok) {});
             }
         };
 		// Apple purchase result: labels are refreshed before the store closes so the new count
@@ -239,7 +239,7 @@ public class UIController : MonoBehaviour {
 
     public void TappedAchievements() {
         globalHelper.PlaySFX("TapButton");
-        GlobalHelper.getCore().showAchievements();
+        GlobalHelper.getCore().showAchievements(delegate (bool shown) {});
     }
 
     public void TappedRemoveAds() {
