@@ -21,7 +21,9 @@ namespace UnityEngine
         private static readonly List<string[]> messages = new List<string[]>();
         private static readonly Dictionary<string, MethodInfo> methods = new Dictionary<string, MethodInfo>();
         private static HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
+        private static readonly Dictionary<Type, int> executionOrder = new Dictionary<Type, int>();
         private static float fixedTimeLeft;
+        private static bool loading;
 
         /// <summary>Set by Application.Quit.</summary>
         public static bool QuitRequested { get; internal set; }
@@ -41,6 +43,7 @@ namespace UnityEngine
             destroyQueue.Clear();
             messages.Clear();
             touching.Clear();
+            executionOrder.Clear();
             fixedTimeLeft = 0;
             QuitRequested = false;
             Time.Reset();
@@ -48,6 +51,42 @@ namespace UnityEngine
             Screen.Reset();
             Application.Reset();
             PlayerPrefs.Reload();
+        }
+
+        /// <summary>Loads a scene: the objects the build makes get their fields set before any of
+        /// them wakes; then Awake and OnEnable go to the active ones, root by root.</summary>
+        public static void LoadScene(Action build)
+        {
+            loading = true;
+            try
+            {
+                build();
+            }
+            finally
+            {
+                loading = false;
+            }
+            foreach (var root in objects.Where(o => o.transform.parent == null).ToList())
+                RefreshActivation(root);
+        }
+
+        /// <summary>Makes the object tree a prefab: an asset outside the scene, never updated or
+        /// found, only copied by Instantiate.</summary>
+        public static GameObject Prefab(GameObject root)
+        {
+            foreach (var t in root.GetComponentsInChildren<Transform>(true))
+            {
+                t.gameObject.isAsset = true;
+                objects.Remove(t.gameObject);
+                components.RemoveAll(c => c.gameObject == t.gameObject);
+            }
+            return root;
+        }
+
+        /// <summary>The project's script execution order: lower runs first, 0 by default.</summary>
+        public static void SetExecutionOrder(Type script, int order)
+        {
+            executionOrder[script] = order;
         }
 
         /// <summary>Input for the next frame: a screen tap, seen as a touch and a left click.</summary>
@@ -131,7 +170,8 @@ namespace UnityEngine
 
         private static IEnumerable<MonoBehaviour> Behaviours()
         {
-            return components.OfType<MonoBehaviour>().ToList();
+            int order;
+            return components.OfType<MonoBehaviour>().OrderBy(b => executionOrder.TryGetValue(b.GetType(), out order) ? order : 0).ToList();
         }
 
         private static void SendToAll(string message)
@@ -239,7 +279,7 @@ namespace UnityEngine
         /// stopped being active, down the tree from the given object.</summary>
         internal static void RefreshActivation(GameObject go)
         {
-            if (go.destroyed || go.transform == null)
+            if (loading || go.destroyed || go.isAsset || go.transform == null)
                 return;
             bool active = go.activeInHierarchy;
             foreach (var b in go.components.OfType<Behaviour>().ToList())

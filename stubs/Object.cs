@@ -100,6 +100,7 @@ namespace UnityEngine
     {
         [NonSerialized] internal readonly List<Component> components = new List<Component>();
         [NonSerialized] internal bool activeSelfValue = true;
+        [NonSerialized] internal bool isAsset;
         [NonSerialized] private Transform transformValue;
 
         public string tag = "Untagged";
