@@ -33,16 +33,12 @@ namespace UnityEngine
 
     public class Texture : Object
     {
-        public int width;
-        public int height;
     }
 
     public class Texture2D : Texture
     {
         public Texture2D(int width, int height)
         {
-            this.width = width;
-            this.height = height;
         }
     }
 
@@ -54,7 +50,6 @@ namespace UnityEngine
     /// <summary>A placeholder sprite: only its size in world units.</summary>
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
         public Bounds bounds { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100)
@@ -62,7 +57,6 @@ namespace UnityEngine
             return new Sprite
             {
                 name = texture.name,
-                texture = texture,
                 bounds = new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0))
             };
         }
@@ -70,7 +64,6 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled = true;
         public string sortingLayerName = "Default";
         public int sortingOrder;
 
@@ -97,24 +90,16 @@ namespace UnityEngine
 
     public class LineRenderer : Renderer
     {
-        private Vector3[] positions = new Vector3[0];
-        public float startWidth;
-        public float endWidth;
-
         public void SetVertexCount(int count)
         {
-            Array.Resize(ref positions, count);
         }
 
         public void SetPosition(int index, Vector3 position)
         {
-            positions[index] = position;
         }
 
         public void SetWidth(float start, float end)
         {
-            startWidth = start;
-            endWidth = end;
         }
     }
 
@@ -179,7 +164,6 @@ namespace UnityEngine
     public class CanvasGroup : Behaviour
     {
         public bool interactable = true;
-        public float alpha = 1;
     }
 
     public class AudioClip : Object

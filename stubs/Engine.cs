@@ -74,7 +74,7 @@ namespace UnityEngine
         /// found, only copied by Instantiate.</summary>
         public static GameObject Prefab(GameObject root)
         {
-            foreach (var t in root.GetComponentsInChildren<Transform>(true))
+            foreach (var t in root.transform.GetComponentsInChildren<Transform>(true))
             {
                 t.gameObject.isAsset = true;
                 objects.Remove(t.gameObject);
@@ -126,7 +126,6 @@ namespace UnityEngine
             float frame = Application.targetFrameRate > 0 ? 1f / Application.targetFrameRate : 1f / 60f;
             Time.frameCount++;
             Time.unscaledDeltaTime = frame;
-            Time.unscaledTime += frame;
             float dt = frame * Time.timeScale;
             Time.time += dt;
 
@@ -344,7 +343,7 @@ namespace UnityEngine
                 components.Remove(c);
                 return;
             }
-            var tree = go.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).ToList();
+            var tree = go.transform.GetComponentsInChildren<Transform>(true).Select(t => t.gameObject).ToList();
             go.activeSelfValue = false;
             RefreshActivation(go);
             foreach (var x in tree)

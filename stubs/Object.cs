@@ -52,11 +52,6 @@ namespace UnityEngine
             return System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
         }
 
-        public override string ToString()
-        {
-            return name + " (" + GetType().Name + ")";
-        }
-
         public static void Destroy(Object obj)
         {
             Engine.Destroy(obj);
@@ -67,19 +62,9 @@ namespace UnityEngine
             // There is one scene and it is never unloaded.
         }
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            return (T)Engine.Instantiate(original, null, null);
-        }
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return (T)Engine.Instantiate(original, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Engine.Instantiate(original, position, rotation);
         }
 
         public static Object FindObjectOfType(Type type)
@@ -105,10 +90,6 @@ namespace UnityEngine
 
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name, params Type[] components) : this(name, true, components)
         {
         }
@@ -127,11 +108,6 @@ namespace UnityEngine
         public Transform transform
         {
             get { return transformValue; }
-        }
-
-        public GameObject gameObject
-        {
-            get { return this; }
         }
 
         public bool activeSelf
@@ -179,29 +155,9 @@ namespace UnityEngine
             return transform.GetComponent<T>();
         }
 
-        public Component GetComponent(Type type)
-        {
-            return transform.GetComponent(type);
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive = false)
-        {
-            return transform.GetComponentInChildren<T>(includeInactive);
-        }
-
-        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
-        {
-            return transform.GetComponentsInChildren<T>(includeInactive);
-        }
-
         public void SendMessage(string methodName, object value = null)
         {
             Engine.SendMessage(this, methodName, value, false);
-        }
-
-        public void SendMessageUpwards(string methodName, object value = null)
-        {
-            Engine.SendMessage(this, methodName, value, true);
         }
 
         public static GameObject Find(string name)
@@ -287,11 +243,6 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void SendMessage(string methodName, object value = null)
-        {
-            Engine.SendMessage(gameObjectValue, methodName, value, false);
-        }
-
         public void SendMessageUpwards(string methodName, object value = null)
         {
             Engine.SendMessage(gameObjectValue, methodName, value, true);
@@ -359,11 +310,6 @@ namespace UnityEngine
             set { localRotation = parentValue == null ? value : Quaternion.Inverse(parentValue.rotation) * value; }
         }
 
-        public int childCount
-        {
-            get { return children.Count; }
-        }
-
         public Transform GetChild(int index)
         {
             return children[index];
@@ -420,11 +366,6 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine)
         {
             Engine.StopCoroutines(this, routine);
-        }
-
-        public void StopAllCoroutines()
-        {
-            Engine.StopCoroutines(this, null);
         }
 
         public void Invoke(string methodName, float time)

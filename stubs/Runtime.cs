@@ -14,7 +14,6 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
-        public static float unscaledTime { get; internal set; }
         public static int frameCount { get; internal set; }
         public static float timeScale { get; set; }
         public static float fixedDeltaTime { get; set; }
@@ -26,7 +25,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            deltaTime = unscaledDeltaTime = time = unscaledTime = 0;
+            deltaTime = unscaledDeltaTime = time = 0;
             frameCount = 0;
             timeScale = 1;
             fixedDeltaTime = 0.02f;
@@ -147,14 +146,11 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        OSXEditor,
         OSXPlayer,
         WindowsPlayer,
-        WindowsEditor,
         IPhonePlayer,
         Android,
         LinuxPlayer,
-        LinuxEditor,
         WSAPlayerX86,
         WSAPlayerX64,
         WSAPlayerARM,
@@ -164,7 +160,6 @@ namespace UnityEngine
     public enum LogType
     {
         Error,
-        Assert,
         Warning,
         Log,
         Exception
@@ -208,9 +203,7 @@ namespace UnityEngine
 
     public enum DeviceType
     {
-        Unknown,
         Handheld,
-        Console,
         Desktop
     }
 
@@ -225,11 +218,6 @@ namespace UnityEngine
         public static void Log(object message)
         {
             Application.Log(Convert.ToString(message), "", LogType.Log);
-        }
-
-        public static void LogWarning(object message)
-        {
-            Application.Log(Convert.ToString(message), "", LogType.Warning);
         }
 
         public static void LogError(object message)
@@ -281,11 +269,6 @@ namespace UnityEngine
         public static void SetString(string key, string value)
         {
             Values[key] = value;
-        }
-
-        public static bool HasKey(string key)
-        {
-            return Values.ContainsKey(key);
         }
 
         public static void Save()

@@ -11,28 +11,16 @@ namespace UnityEngine.Events
 {
     public delegate void UnityAction();
 
-    /// <summary>Persistent calls are part of the scene and follow Instantiate to the copy;
-    /// listeners added at run time are not copied.</summary>
+    /// <summary>Persistent calls are part of the scene: Instantiate points them at the copy.</summary>
     [Serializable]
     public class UnityEvent
     {
         internal List<UnityAction> persistentCalls = new List<UnityAction>();
-        [NonSerialized] private List<UnityAction> listeners = new List<UnityAction>();
-
-        public void AddListener(UnityAction call)
-        {
-            if (listeners == null)
-                listeners = new List<UnityAction>();
-            listeners.Add(call);
-        }
 
         public void Invoke()
         {
             foreach (var call in persistentCalls.ToArray())
                 call();
-            if (listeners != null)
-                foreach (var call in listeners.ToArray())
-                    call();
         }
     }
 }
@@ -53,7 +41,6 @@ namespace UnityEngine.UI
 {
     public class Graphic : MonoBehaviour
     {
-        public Color color = Color.white;
     }
 
     public class Text : Graphic
@@ -68,7 +55,6 @@ namespace UnityEngine.UI
 
     public struct ColorBlock
     {
-        public Color normalColor;
         public Color highlightedColor;
     }
 
@@ -81,7 +67,7 @@ namespace UnityEngine.UI
     public class Selectable : MonoBehaviour
     {
         public bool interactable = true;
-        public ColorBlock colors = new ColorBlock { normalColor = Color.white, highlightedColor = Color.white };
+        public ColorBlock colors = new ColorBlock { highlightedColor = Color.white };
         public Navigation navigation;
 
         /// <summary>False when this or an enclosing CanvasGroup is not interactable.</summary>

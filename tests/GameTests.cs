@@ -159,12 +159,12 @@ public class GameTests
         Core.incrApples(25);
         Play();
         Run("wait 6");
-        Assert.Equal("10", Screen<GameOverHelper>(GameScreens.GameOver).modal.GetComponentInChildren<SaveMeButton>().applesLabel.text);
+        Assert.Equal("10", Screen<GameOverHelper>(GameScreens.GameOver).modal.transform.GetComponentInChildren<SaveMeButton>().applesLabel.text);
         Assert.Equal("[TapToContinue] state=Idle score=0 apples=15", Run("click SaveMe", "wait 0.5"));
         Assert.Equal("[IngameUI] state=Active score=0 apples=15", Run("tap"));
 
         Run("wait 6");
-        Assert.Equal("20", Screen<GameOverHelper>(GameScreens.GameOver).modal.GetComponentInChildren<SaveMeButton>().applesLabel.text);
+        Assert.Equal("20", Screen<GameOverHelper>(GameScreens.GameOver).modal.transform.GetComponentInChildren<SaveMeButton>().applesLabel.text);
         Assert.Equal("[GameOver, Store] state=Stopped score=0 apples=15", Run("click SaveMe"));
     }
 
@@ -174,7 +174,14 @@ public class GameTests
         Start();
         Play();
         Assert.Equal("[IngameUI, Pause] state=Stopped score=0 apples=0", Run("click Pause", "wait 0.5"));
-        Assert.Equal("[IngameUI] state=Active score=0 apples=0", Run("click Resume", "wait 0.2"));
+        Assert.Equal("[IngameUI] state=Active score=0 apples=0", Run("click Resume", "wait 0.5"));
+
+        // The app going to the background pauses the run and tells the core.
+        Engine.SendApplicationPause(true);
+        Assert.Equal("[IngameUI, Pause] state=Stopped score=0 apples=0", Run("wait 0.5"));
+        Assert.False(Core.isLive());
+        Engine.SendApplicationPause(false);
+        Assert.True(Core.isLive());
     }
 
     [Fact]

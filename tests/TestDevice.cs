@@ -18,14 +18,18 @@ static class TestDevice
 {
     public static readonly List<string> Log = new List<string>();
 
+    static readonly string Folder = Path.Combine(Path.GetTempPath(), "game-tests");
+
     static TestDevice()
     {
+        if (Directory.Exists(Folder))
+            Directory.Delete(Folder, true);
         Application.logMessageReceived += (text, stackTrace, type) => Log.Add(type == LogType.Log ? text : type + ": " + text);
     }
 
     public static void New(bool tv = false)
     {
-        Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Application.persistentDataPath = Path.Combine(Folder, Guid.NewGuid().ToString("N"));
         ANative.reset();
         ANative.tv = tv;
         Restart();
