@@ -39,6 +39,8 @@ namespace CobraCore {
             { "product.apples_medium", 500 },
             { "product.apples_large", 1200 }
         };
+        /// <summary>Store page ids, in openStorePage's order: app schema, iOS, OSX, Android, Windows
+        /// package family name, Windows name, Windows Phone, third-party store.</summary>
         private static readonly string[] THIS_GAME_IDS = { "game://", "000000001", "000000001", "com.example.game", "Example.Game", "Game", "00000000-0000-0000-0000-000000000001", "100000001" };
         private static readonly string[] OTHER_GAME_IDS = { "othergame://", "000000002", "000000002", "com.example.othergame", "Example.OtherGame", "Other Game", "00000000-0000-0000-0000-000000000002", "100000002" };
         private const string SHARE_TEXT = "Can you climb higher than me?";
