@@ -213,7 +213,8 @@ namespace com.gallenia.anative
                     break;
                 case 5:
                     string id = (string)data["p"];
-                    if (!payments || product(id) == null)
+                    var row = catalog.FirstOrDefault(x => (string)x[0] == id);
+                    if (!payments || row == null)
                     {
                         log("payment for " + id + " not made");
                         transactions(dict("s", TR_ERROR, "i", id));
@@ -221,7 +222,7 @@ namespace com.gallenia.anative
                     }
                     string container = "transaction-" + (++transactionCount);
                     unfinished[container] = id;
-                    if ((int)catalog.First(x => (string)x[0] == id)[1] == NON_CONSUMABLE && !owned.Contains(id))
+                    if ((int)row[1] == NON_CONSUMABLE && !owned.Contains(id))
                         owned.Add(id);
                     transactions(dict("s", TR_OK, "i", id, "c", container));
                     break;

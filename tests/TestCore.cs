@@ -33,7 +33,6 @@ class TestCore : BaseCore
     public GameLib GameLib { get { return getGameLib(); } }
     public Store Store { get { return getStore(); } }
     public Ads Ads { get { return getAds(); } }
-    public Misc Misc { get { return getMisc(); } }
     public int StoreVariant { get { return getStoreVariant(); } }
     public int GamesVariant { get { return getGamesVariant(); } }
 
