@@ -22,7 +22,8 @@ public class Session
         Screen.SetResolution(width, height, true);
         ANative.tv = tv;
         Scene.Load();
-        Engine.Frame();
+        // The scene finishes loading, as a device shows the app before the player can touch it.
+        Engine.RunSeconds(1);
     }
 
     /// <summary>Runs one command and tells what is on screen afterwards.</summary>

@@ -151,7 +151,9 @@ public static class Scene
         trap.transform.position = new Vector3(0, -100, 0);
         var tc = trap.GetComponent<TrapController>();
 
+        // Rocks are built in the trap's first place and keep their world position: the template stands there too.
         var obstacle = Obj("Obstacle", null, typeof(SpriteRenderer));
+        obstacle.transform.position = trap.transform.position;
         obstacle.tag = "Rock";
         tc.rocksController = Obj("Rocks", trap.transform, typeof(RocksController)).GetComponent<RocksController>();
         tc.rocksController.emptyObstacle = Engine.Prefab(obstacle).transform;

@@ -22,7 +22,6 @@ public class GameTests
     {
         TestDevice.ClearStatic(typeof(Core), "instance");
         session = new Session(width, height, tv, Application.persistentDataPath);
-        session.Run("wait 1");
         return session;
     }
 
@@ -114,6 +113,11 @@ public class GameTests
         Play();
         Steer(2);
         Assert.Equal("2", Global.gamePlay.scoreLabel.text);
+        // A trap's rocks stand on its score line, so the hole passed is the one scored.
+        var rocks = Object.FindObjectsOfType(typeof(TrapController)).Cast<TrapController>().SelectMany(t =>
+            t.rocksController.GetComponentsInChildren<SpriteRenderer>().Select(r => r.transform.position.y - t.collider.position.y)).ToList();
+        Assert.NotEmpty(rocks);
+        Assert.All(rocks, dy => Assert.InRange(dy, -1f, 1f));
         Run("wait 5");
         Assert.Equal(GlobalHelper.GameStates.Stopped, Global.gameState);
         Assert.True(TestDevice.Logged("[sound] HitWall"));
