@@ -121,6 +121,8 @@ public class GameTests
         Run("wait 5");
         Assert.Equal(GlobalHelper.GameStates.Stopped, Global.gameState);
         Assert.True(TestDevice.Logged("[sound] HitWall"));
+        // The music fades out where it is, not from the start of the track.
+        Assert.Equal("[sound] HitWall", TestDevice.Log.Last(l => l.StartsWith("[sound]")));
         Assert.Empty(TestDevice.Errors);
     }
 
@@ -141,6 +143,14 @@ public class GameTests
         Assert.Equal("0", gameOver.scoreLabel.text);
         Assert.Equal("1", gameOver.bestLabel.text);
         Assert.False(gameOver.newRecord.activeSelf);
+
+        // A level set to place no traps restarts too.
+        var level = Global.gamePlay.level;
+        level.placeTraps = false;
+        Global.gamePlay.level = Object.Instantiate(level, level.transform.position, level.transform.rotation);
+        Object.Destroy(level.gameObject);
+        Assert.Equal("[TapToStart] state=Idle score=0 apples=0", Run("wait 0.1", "click Restart", "wait 0.5"));
+        Assert.Empty(TestDevice.Errors);
     }
 
     [Fact]
@@ -215,6 +225,14 @@ public class GameTests
         Assert.Equal("desert", active.skin.ide);
 
         Assert.Equal("[Home, SkinStore, Store] state=Home score= apples=50", Run("click ButtonBuy"));
+
+        // A skin with no id gets a card with no name and no button to buy it.
+        var template = ((SkinStoreUI)Object.FindObjectOfType(typeof(SkinStoreUI))).skinButton;
+        var card = Object.Instantiate(template, template.position, template.rotation).GetComponent<SkinButton>();
+        card.skin = new SneikSkinManager.Skin { ide = "", price = 500 };
+        card.gameObject.SetActive(true);
+        Assert.Equal("", card.skinText.text);
+        Assert.False(card.Buy.gameObject.activeSelf);
         Assert.Empty(TestDevice.Errors);
     }
 

@@ -379,8 +379,10 @@ public class LevelController : MonoBehaviour {
 
 	void ResetTraps() {
 		foreach (Transform t in tps) {
-			t.position = new Vector3 (trap.position.x, trap.position.y-100, background.position.z);
-			t.gameObject.SetActive(true);
+			if (t != null) {
+				t.position = new Vector3 (trap.position.x, trap.position.y-100, background.position.z);
+				t.gameObject.SetActive(true);
+			}
 		}
 	}
 

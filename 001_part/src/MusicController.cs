@@ -60,7 +60,6 @@ public class MusicController : MonoBehaviour {
 		}
 
 		inFade = true;
-		thisAudioSource.Play();
 
 		while(thisAudioSource.volume > 0){
 			thisAudioSource.volume -= volStep;

@@ -21,8 +21,8 @@ public class SkinButton : MonoBehaviour {
 
 	void InItButtonUI() {
 		transform.GetComponent<Image> ().sprite = skin.thumb;
-		// Capitalises the first letter of the id for display; an empty id would fail Substring.
-		skinText.text = skin.ide.Substring (0, 1).ToUpper () + skin.ide.Substring (1);
+		// Capitalises the first letter of the id for display; an empty id shows as it is.
+		skinText.text = skin.ide == string.Empty ? skin.ide : skin.ide.Substring (0, 1).ToUpper () + skin.ide.Substring (1);
 		skinPrice.text = skin.price.ToString();
 		if (SneikSkinManager.SharedInstance ().GetCurrentSkin ().ide == skin.ide) {
 			Active.gameObject.SetActive (true);

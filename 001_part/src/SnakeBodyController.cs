@@ -62,7 +62,7 @@ public class SnakeBodyController : MonoBehaviour {
 	}
 
 	void OnDrawGizmos() {
-		for (int i = elements-1; i >= 0; i--) {
+		for (int i = elPositions.Length-1; i >= 0; i--) {
 			Gizmos.DrawWireSphere(elPositions[i], 0.05f);
 		}
 	}

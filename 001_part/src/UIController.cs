@@ -283,14 +283,15 @@ public class UIController : MonoBehaviour {
 	void CheckKeysInput() {
         if (!keysInput) {
             //DETECTAR CUANDO SE USE ALGUNA TECLA
-            bool joystickInput = Mathf.Abs(Input.GetAxis("Horizontal") + Input.GetAxis("Vertical")) > 0;
+            bool joystickInput = Mathf.Abs(Input.GetAxis("Horizontal")) + Mathf.Abs(Input.GetAxis("Vertical")) > 0;
             if (Input.anyKeyDown || joystickInput) {
                 // Mouse clicks and Cancel do not switch to key mode.
                 if (!MouseInput() && !Input.GetButtonDown("Cancel")) {
                     keysInput = true;
                     SetAllButtonsHighlightedColor();
-                    // Throws if no screen is visible when the first key is pressed.
-                    GetCurrentScreen().SetFirstSelectedButton();
+                    if (GetCurrentScreen() != null) {
+                        GetCurrentScreen().SetFirstSelectedButton();
+                    }
                 }
             }
         } else {
