@@ -252,7 +252,7 @@ namespace NativeComm.components
 								  System.Action<GameLib, TBErr> onPlayerInfoError)
 		{
 			Dictionary<string, object> data = new Dictionary<string, object>();
-			data.Add("i", (object)playerIds);
+			data.Add("i", playerIds);
 			int rid = addCallbacks(onPlayerInfoSuccess, onPlayerInfoError);
 			send(GET_PLAYER_INFO, rid, photoSize, 0, data);
 		}
@@ -266,7 +266,7 @@ namespace NativeComm.components
 								  System.Action<GameLib, TBErr> onGameDataError)
 		{
 			Dictionary<string, object> data = new Dictionary<string, object>();
-			data.Add("i", (object)gameId);
+			data.Add("i", gameId);
 			int rid = addCallbacks(onGameDataSuccess, onGameDataError);
 			send(GET_TB_GAME_DATA, rid, 0, 0, data);
 		}
@@ -529,7 +529,7 @@ namespace NativeComm.components
         }
 
 		/// <summary>
-		/// Most replies treat arg1 == 1 (STATUS_YES) as success. Replies not listed in the switch
+		/// Most replies treat arg1 == STATUS_YES as success. Replies not listed in the switch
 		/// are ignored.
 		/// </summary>
 		public override void handleCommand (int command, int reqId, int arg1, int arg2, Dictionary<string,object> data)
@@ -566,22 +566,22 @@ namespace NativeComm.components
 				onTBRequestMatch(data);
 				break;
 			case R_TB_NUDGE:
-				onTBNudge(arg1==1, reqId);
+				onTBNudge(arg1 == STATUS_YES, reqId);
 				break;
 			case R_TB_RESP_INVITE:
-				onTBRespInvite(arg1==1, reqId, data);
+				onTBRespInvite(arg1 == STATUS_YES, reqId, data);
 				break;
 			case R_TB_REMATCH:
-				onTBRematch(arg1==1, reqId, data);
+				onTBRematch(arg1 == STATUS_YES, reqId, data);
 				break;
 			case R_TB_REMOVE_GAME:
-				onTBRemoveGame(arg1==1, reqId);
+				onTBRemoveGame(arg1 == STATUS_YES, reqId);
 				break;
 			case R_TB_QUIT_OUT:
-				onTBQuitOut(arg1==1, reqId);
+				onTBQuitOut(arg1 == STATUS_YES, reqId);
 				break;
 			case R_LOAD_FRIENDS:
-				onFriendsLoaded(arg1==1, reqId, data);
+				onFriendsLoaded(arg1 == STATUS_YES, reqId, data);
 				break;
 			case R_FRIENDS_REQUEST:
 			{
@@ -592,37 +592,37 @@ namespace NativeComm.components
 				break;
 			}
 			case R_GET_SCORE:
-				onGetScore(data, arg1==1, reqId);
+				onGetScore(data, arg1 == STATUS_YES, reqId);
 				break;
 			case R_LOAD_ACHIEVEMENTS:
-				onLoadAchievements(reqId, arg1 == 1, data);
+				onLoadAchievements(reqId, arg1 == STATUS_YES, data);
 				break;
 			case R_GET_FRIENDS_BEST_SCORE:
-				onGetFriendsBestScore(data, arg1 == 1, reqId);
+				onGetFriendsBestScore(data, arg1 == STATUS_YES, reqId);
 				break;
 			case R_REPORT_ACHIEVEMENT:
 			{
 				System.Action<bool> cb = getCallback<System.Action<bool>>(reqId, 0);
-				cb(arg1 == 1);
+				cb(arg1 == STATUS_YES);
 				break;
 			}
 			case R_SHOW_ACHIEVEMENTS:
 			{
 				System.Action<bool> cb = getCallback<System.Action<bool>>(reqId, 0);
-				cb(arg1 == 1);
+				cb(arg1 == STATUS_YES);
 				break;
 			}
 			case R_IS_AVAILABLE:
 			{
 				System.Action<bool> onInfo = getCallback<System.Action<bool>>(reqId, 0);
-				onInfo(arg1 == 1);
+				onInfo(arg1 == STATUS_YES);
 				break;
 			}
 			case R_GET_SCORES:
-				onGetScores(data, reqId, arg1 == 1, arg2 == 1);
+				onGetScores(data, reqId, arg1 == STATUS_YES, arg2 == 1);
 				break;
 			case R_GET_STORAGE_DATA:
-				onGetStorageData(data, arg1 == 1, arg2 == 1);
+				onGetStorageData(data, arg1 == STATUS_YES, arg2 == 1);
 				break;
 			case R_RESOLVE_STORAGE_CONFLICT:
 				onResolveStorageConflict(data);
@@ -631,15 +631,16 @@ namespace NativeComm.components
 			{
 				System.Action<bool> cb = getCallback<System.Action<bool>>(reqId, 0);
 				// When the native side answers with the VOID_RETURN sentinel in arg1, the caller's
-				// callback is not invoked at all. Otherwise arg1 == 1 means the save succeeded.
+				// callback is not invoked at all. Otherwise arg1 == STATUS_YES means the save
+				// succeeded.
 				if (arg1 != VOID_RETURN) 
-					cb(arg1 == 1);
+					cb(arg1 == STATUS_YES);
 				break;
 			}
             case R_IS_STORAGE_AVAILABLE:
             {
 				System.Action<bool> cb = getCallback<System.Action<bool>>(reqId, 0);
-                cb(arg1==1);
+                cb(arg1 == STATUS_YES);
                 break;
             }
 			}

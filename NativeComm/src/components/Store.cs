@@ -96,14 +96,14 @@ namespace NativeComm.components {
                     onGetProduct(reqId, arg1, data);
                     break;
                 case R_STORE_AVAILABLE:
-                    onStoreAvailable(arg1 == 1, reqId);
+                    onStoreAvailable(arg1 == RESULT_SUCCESS, reqId);
                     break;
                 case R_STORE_API_AVAILABLE:
-                    // A reply arg1 of 1 means available. Any other value means not available.
-                    getCallback<System.Action<bool>>(reqId, 0)(arg1 == 1);
+                    // RESULT_SUCCESS means available. Any other value means not available.
+                    getCallback<System.Action<bool>>(reqId, 0)(arg1 == RESULT_SUCCESS);
                     break;
                 case R_STORE_GET_PRODUCTS:
-                    onGetProducts(reqId, arg1 == 1, data);
+                    onGetProducts(reqId, arg1 == RESULT_SUCCESS, data);
                     break;
             }
         }

@@ -434,32 +434,32 @@ namespace NativeComm.core
 
         protected GameLib getGameLib()
         {
-            return (GameLib)nComm.getComponent (1, this);
+            return (GameLib)nComm.getComponent (NComm.COMP_GAME_LIB, this);
         }
 
         protected Ads getAds()
         {
-            return (Ads)nComm.getComponent (5, this);
+            return (Ads)nComm.getComponent (NComm.COMP_ADS, this);
         }
 
         protected Store getStore()
         {
-            return (Store)nComm.getComponent (2, this);
+            return (Store)nComm.getComponent (NComm.COMP_STORE, this);
         }
 
         protected Misc getMisc()
         {
-            return (Misc)nComm.getComponent (4, this);
+            return (Misc)nComm.getComponent (NComm.COMP_MISC, this);
         }
 
         protected Social getSocial()
         {
-            return (Social)nComm.getComponent (3, this);
+            return (Social)nComm.getComponent (NComm.COMP_SOCIAL, this);
         }
 
         public Network getNetwork()
         {
-            return (Network)nComm.getComponent (7, this);
+            return (Network)nComm.getComponent (NComm.COMP_NETWORK, this);
         }
 
         protected EncryptedStorage getEncryptedStorage(string name, string pass)
@@ -554,16 +554,15 @@ namespace NativeComm.core
             }
             hasInAppCallback = true;
             getStore ().initListener (delegate(StoreTransaction st) {
-                // State 1 is a purchase, 3 a restore and 2 a failure; any other state reaches no
-                // callback but is still finished.
+                // Any state other than these three reaches no callback but is still finished.
                 switch (st.state) {
-                    case 1:
+                    case StoreTransaction.STATE_OK:
                         onInAppCallback (true, st.productId, false);
                         break;
-                    case 3:
+                    case StoreTransaction.STATE_RESTORED:
                         onInAppCallback (true, st.productId, true);
                         break;
-                    case 2:
+                    case StoreTransaction.STATE_ERROR:
                         onInAppCallback (false, st.productId, false);
                         break;
                 }
@@ -615,7 +614,7 @@ namespace NativeComm.core
                     case 1:
                         lastLoginStatus = LoginStatus.Signed;
                         break;
-                    case 3:
+                    case GameLib.LOGIN_NO:
                         lastLoginStatus = LoginStatus.NotSigned;
                         // Automatic sign-in runs only once per install: the flag is committed
                         // before authenticateUser so that a second NotSigned result does not loop

@@ -45,7 +45,7 @@ namespace NativeComm.components.gamelib{
 			if(pVal is float) percent = Convert.ToDouble((float)pVal);
 			else if(pVal is double) percent = (double)pVal;
 			else if(pVal is int) percent = Convert.ToDouble((int)pVal);
-			else if(pVal is long) percent = percent = Convert.ToDouble((long)pVal);
+			else if(pVal is long) percent = Convert.ToDouble((long)pVal);
 			else percent = 0.0;
 		}
 
