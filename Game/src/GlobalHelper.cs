@@ -2,7 +2,6 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using CobraCore;
-using System;
 
 /// <summary>
 /// Scene-wide controller reached through the static instance; Awake overwrites it, so the last
@@ -251,7 +250,7 @@ public class GlobalHelper : MonoBehaviour {
       var core = getCore();
       // The stored high score is read before GameOver saves the new score, so the new-record flag
       // compares against the previous best.
-      int highScore = Convert.ToInt32(core.getScore());
+      int highScore = core.getScore();
       gameOver.UpdateScreen(score, highScore, GetFriendsBestScore(), score > highScore);
     }
   }

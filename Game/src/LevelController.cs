@@ -135,7 +135,7 @@ public class LevelController : MonoBehaviour {
 	/// Scans from the last step down so the highest reached offset wins. Once the last step
 	/// applies, minmax stops further scans until initData.
 	/// </summary>
-	void GetMinMaxHolseSize() {
+	void GetMinMaxHoleSize() {
 		if (!minmax) {
 			return;
 		}
@@ -213,7 +213,7 @@ public class LevelController : MonoBehaviour {
 
 	void placeTrap () {
 
-		GetMinMaxHolseSize ();
+		GetMinMaxHoleSize ();
 
 		// The first trapsNumber calls fill the ring once; after that the lowest trap is recycled
 		// when the camera is two thirds of a tile past it.
@@ -356,7 +356,7 @@ public class LevelController : MonoBehaviour {
 				bg = backgroundSquare; 
 			}
 			
-			bgs[i] = Instantiate(bg, new Vector3(bg.position.x, currentY, bg.position.z), bg.rotation) as Transform;
+			bgs[i] = Instantiate(bg, new Vector3(bg.position.x, currentY, bg.position.z), bg.rotation);
 			bgs[i].parent = transform;
 			currentY += yPosStep;
 		}
@@ -387,14 +387,14 @@ public class LevelController : MonoBehaviour {
 	}
 
 	void CreateTrapAtIndex(int i) {
-		tps [i] = Instantiate(trap, trap.position, trap.rotation) as Transform;
+		tps [i] = Instantiate(trap, trap.position, trap.rotation);
 		tps [i].parent = transform;
 		tps [i].gameObject.SetActive (true);
 	}
 
 	IEnumerator CreateTrapsDelayed() {
 		for (int i = 0; i < trapsNumber; i++) {
-			tps [i] = Instantiate(trap, trap.position, trap.rotation) as Transform;
+			tps [i] = Instantiate(trap, trap.position, trap.rotation);
 			tps [i].parent = transform;
 			tps [i].gameObject.SetActive (true);
 			yield return null;

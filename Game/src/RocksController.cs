@@ -33,7 +33,7 @@ public class RocksController : MonoBehaviour {
 		Sprite[] middleObstacles = skin.obstacles.middle;
 
 		foreach (Sprite i in mainObstacles) {
-			Transform tmpRock = Instantiate(emptyObstacle, emptyObstacle.position, emptyObstacle.rotation) as Transform;
+			Transform tmpRock = Instantiate(emptyObstacle, emptyObstacle.position, emptyObstacle.rotation);
 			tmpRock.parent = left;
 			tmpRock.name = "obstacle";
 			tmpRock.GetComponent<SpriteRenderer>().sprite = i;
@@ -46,7 +46,7 @@ public class RocksController : MonoBehaviour {
 		}
 
 		foreach (Sprite i in mainObstacles) {
-			Transform tmpRock = Instantiate(emptyObstacle, emptyObstacle.position, emptyObstacle.rotation) as Transform;
+			Transform tmpRock = Instantiate(emptyObstacle, emptyObstacle.position, emptyObstacle.rotation);
 			tmpRock.parent = right;
 			tmpRock.name = "obstacle";
 			tmpRock.GetComponent<SpriteRenderer>().sprite = i;
@@ -60,7 +60,7 @@ public class RocksController : MonoBehaviour {
 		}
 
 		foreach (Sprite i in middleObstacles) {
-			Transform tmpRock = Instantiate(emptyObstacle, emptyObstacle.position, emptyObstacle.rotation) as Transform;
+			Transform tmpRock = Instantiate(emptyObstacle, emptyObstacle.position, emptyObstacle.rotation);
 			tmpRock.parent = middle;
 			tmpRock.name = "obstacle";
 			tmpRock.GetComponent<SpriteRenderer>().sprite = i;

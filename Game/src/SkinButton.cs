@@ -16,10 +16,10 @@ public class SkinButton : MonoBehaviour {
 	public int order;
 	
 	void OnEnable () {
-		InItButtonUI ();
+		InitButtonUI ();
 	}
 
-	void InItButtonUI() {
+	void InitButtonUI() {
 		transform.GetComponent<Image> ().sprite = skin.thumb;
 		// Capitalises the first letter of the id for display; an empty id shows as it is.
 		skinText.text = skin.ide == string.Empty ? skin.ide : skin.ide.Substring (0, 1).ToUpper () + skin.ide.Substring (1);

@@ -19,7 +19,7 @@ public class SkinStoreUI : MonoBehaviour {
 	}
 	
 	private void Start() {
-		InItSkinStoreUI();
+		InitSkinStoreUI();
 	}
 
 	private void SelectActiveSkinButton() {
@@ -28,7 +28,7 @@ public class SkinStoreUI : MonoBehaviour {
 		GlobalHelper.SharedInstance().SetEventSystemFirstSelectedButton(transform.GetChild(lastActiveBtnNum).transform.GetComponentInChildren<Button>().transform);
 	}
 
-	private void InItSkinStoreUI() {
+	private void InitSkinStoreUI() {
 		SneikSkinManager.Skin[] sneikSkins = SneikSkinManager.SharedInstance().skins;
 
 		// order by price or not
@@ -43,7 +43,7 @@ public class SkinStoreUI : MonoBehaviour {
 		foreach (var _skin in sneikSkins) {
 			// The template is cloned and switched on below, so the template itself can stay
 			// inactive.
-			RectTransform _skinBtn = (RectTransform)Object.Instantiate(skinButton, skinButton.position, skinButton.rotation);
+			RectTransform _skinBtn = Object.Instantiate(skinButton, skinButton.position, skinButton.rotation);
 			_skinBtn.SetParent(transform, false);     
 			_skinBtn.GetComponent<SkinButton>().order = index;
 			_skinBtn.GetComponent<SkinButton>().skin = _skin;
@@ -162,7 +162,7 @@ public class SkinStoreUI : MonoBehaviour {
 			// the rebuild runs.
 			Destroy(child.gameObject);
 		}
-		InItSkinStoreUI();
+		InitSkinStoreUI();
 	}
 
 	/// <summary>

@@ -27,7 +27,7 @@ public class SnakeController : MonoBehaviour {
 	private Camera mainCamera;
 	private GlobalHelper globalHelper;
 	private Rigidbody2D rigidbody2d;
-	private bool isSnakeMoveing;
+	private bool isSnakeMoving;
 
 	void Start () {
 		globalHelper = GlobalHelper.SharedInstance();
@@ -54,7 +54,7 @@ public class SnakeController : MonoBehaviour {
 			snakeBody.SetPosition(i, elPositions[i]);
 		}
 
-		isSnakeMoveing = true;
+		isSnakeMoving = true;
 	}
 	
     private void ActionController() {
@@ -83,14 +83,14 @@ public class SnakeController : MonoBehaviour {
     }
 
 	public void ResumeSnakeMovements() {
-		if(!isSnakeMoveing) {
-			isSnakeMoveing = true;
+		if(!isSnakeMoving) {
+			isSnakeMoving = true;
 		}
 	}
 
 	void FixedUpdate () {
 		// not moving or stopped
-		if (!isSnakeMoveing || globalHelper.gameState == GlobalHelper.GameStates.Stopped) {
+		if (!isSnakeMoving || globalHelper.gameState == GlobalHelper.GameStates.Stopped) {
 			if (rigidbody2d != null) {
 				// Zeroed on every stopped tick so no leftover velocity keeps moving the head.
 				rigidbody2d.velocity = Vector2.zero;

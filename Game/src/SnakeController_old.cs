@@ -26,7 +26,7 @@ public class SnakeController_old : MonoBehaviour {
     private GlobalHelper globalHelper;
 	private Camera mainCamera;
 
-	private bool isSnakeMoveing;
+	private bool isSnakeMoving;
 
 	void Start () {
 		// Free-run speed is fixed to the forward speed at start; later changes to speed do not
@@ -65,7 +65,7 @@ public class SnakeController_old : MonoBehaviour {
 			snakeBody.SetPosition(i, elPositions[i]);
 		}
 
-		isSnakeMoveing = true;
+		isSnakeMoving = true;
 	}
 
 	private void actionController() {
@@ -92,14 +92,14 @@ public class SnakeController_old : MonoBehaviour {
     }
 
 	public void ResumeSnakeMovements() {
-		if(!isSnakeMoveing) {
-			isSnakeMoveing = true;
+		if(!isSnakeMoving) {
+			isSnakeMoving = true;
 		}
 	}
 
 	private void harlemSnake () {
 		// not moving or stopped
-		if (!isSnakeMoveing || globalHelper.gameState == GlobalHelper.GameStates.Stopped) {
+		if (!isSnakeMoving || globalHelper.gameState == GlobalHelper.GameStates.Stopped) {
 			return;
 		}
 		

@@ -28,7 +28,7 @@ public class SneikController : MonoBehaviour {
 	private void Start() {
         globalHelper = GlobalHelper.SharedInstance();
 
-        InItSkin();
+        InitSkin();
             
         // set camera target
         SneikCameraFollow cameraFollow = Camera.main.GetComponent<SneikCameraFollow>();
@@ -44,7 +44,7 @@ public class SneikController : MonoBehaviour {
         }
 	}
 
-	private void InItSkin() {
+	private void InitSkin() {
 		SneikSkinManager.Skin currentSneikSkin = SneikSkinManager.SharedInstance().GetCurrentSkin();
 
 		// set head sprite
@@ -96,8 +96,7 @@ public class SneikController : MonoBehaviour {
 		transform.position += (velocity * Time.deltaTime);
 		
 		// Snake smooth rotation
-		Quaternion quat = Quaternion.AngleAxis((Mathf.Atan2 (velocity.y, velocity.x) * Mathf.Rad2Deg) - 90f, Vector3.forward);
-		transform.rotation = quat;
+		transform.rotation = Quaternion.AngleAxis((Mathf.Atan2 (velocity.y, velocity.x) * Mathf.Rad2Deg) - 90f, Vector3.forward);
 
 		// calcualte max speedX move to dim up/down (deep sea) background hue
         xSpeedPercent = Mathf.Abs(velocity.x) / maxSpeedX;

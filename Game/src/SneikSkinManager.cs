@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 public class SneikSkinManager : MonoBehaviour {
     /// <summary>
@@ -71,13 +70,12 @@ public class SneikSkinManager : MonoBehaviour {
 				return _skin;
 			}
 		}
-		// An unknown id returns a default Skin with null ide, sprite and texture; InItSkin then
+		// An unknown id returns a default Skin with null ide, sprite and texture; InitSkin then
 		// sets null sprites.
 		return new Skin();
     }
     
     public bool CheckIsSkinPurchasedByIde(string ide) {
-    	// The cast fails if the core returns anything other than a Dictionary<string, object>.
-    	return ((Dictionary<string, object>)GlobalHelper.getCore().getPurchasedSkins(DEFAULT_SKIN)).ContainsKey(ide);
+    	return GlobalHelper.getCore().getPurchasedSkins(DEFAULT_SKIN).ContainsKey(ide);
     }
 }

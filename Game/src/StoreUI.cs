@@ -36,14 +36,14 @@ public class StoreUI : MonoBehaviour {
 
 		// Each stage reports back asynchronously: purchase ability first, then prices, and each
 		// failure has its own error panel.
-		Action<Boolean> canPurchase = (callback) => {
-			if (callback) {
+		Action<Boolean> canPurchase = (purchasable) => {
+			if (purchasable) {
 				Action<Dictionary<string, StoreProduct>> handle = (productDict) => {
 					if (productDict != null) {
-						foreach (StoreButtonController skinState in productButtons) {
+						foreach (StoreButtonController productButton in productButtons) {
 							// Throws if a button's productId is missing from the returned
 							// dictionary.
-							skinState.SetProduct(productDict[skinState.productId]);
+							productButton.SetProduct(productDict[productButton.productId]);
 						}
 						ShowModalState(store);
 					} else {

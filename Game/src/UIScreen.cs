@@ -119,7 +119,7 @@ public class UIScreen : MonoBehaviour {
             // On hide, focus moves to whichever screen is now on top.
             UIScreen activeScreen = UIController.SharedInstance().GetCurrentScreen();
             if (activeScreen != null) {
-                activeScreen.GetComponent<UIScreen>().SetFirstSelectedButton();
+                activeScreen.SetFirstSelectedButton();
             }
         }
 
