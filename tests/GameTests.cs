@@ -6,7 +6,7 @@ using Xunit;
 using Core = CobraCore.CobraCore;
 
 /// <summary>
-/// The game's jobs, played through the start's scene and session on the engine and device
+/// What the game does, played through the start's scene and session on the engine and device
 /// stand-ins.
 /// </summary>
 public class GameTests

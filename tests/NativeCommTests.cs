@@ -10,7 +10,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The library's jobs, through a core over the real Android bridge and the device stand-in.
+/// What the library does, through a core over the real Android bridge and the device stand-in.
 /// </summary>
 public class NativeCommTests
 {
